@@ -22,7 +22,7 @@ namespace Velvivel.Renteria.UI.Controls
         static Accordion()
         {
             TransitionProperty = DependencyProperty.Register("Transition", typeof(double), typeof(Accordion), new FrameworkPropertyMetadata(1.0, OnTransitionChanged));
-            TransitionTimeProperty = DependencyProperty.Register("TransitionDuration", typeof(TimeSpan), typeof(Accordion), new FrameworkPropertyMetadata(TimeSpan.FromMilliseconds(250)));
+            TransitionTimeProperty = DependencyProperty.Register("TransitionTime", typeof(TimeSpan), typeof(Accordion), new FrameworkPropertyMetadata(TimeSpan.FromMilliseconds(250)));
             TransitionEasingProperty = DependencyProperty.Register("TransitionEasing", typeof(IEasingFunction), typeof(Accordion), new FrameworkPropertyMetadata(null));
 
             DefaultStyleKeyProperty.OverrideMetadata(typeof(Accordion), new FrameworkPropertyMetadata(typeof(Accordion)));

@@ -68,7 +68,7 @@ namespace Velvivel.Renteria.UI.Controls
         /// Read-only; set only through UpdateValidPrefixes.
         /// </summary>
         private static readonly DependencyPropertyKey ValidPrefixesKey = DependencyProperty.RegisterReadOnly(
-            "ValidPrefix", typeof(IEnumerable<SI_Prefix>), typeof(SITextBox), new PropertyMetadata());
+            "ValidPrefixes", typeof(IEnumerable<SI_Prefix>), typeof(SITextBox), new PropertyMetadata());
 
         public static readonly DependencyProperty ValidPrefixesProperty = ValidPrefixesKey.DependencyProperty;
 
