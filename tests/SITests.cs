@@ -32,6 +32,7 @@ namespace Velvivel.Renteria.UI.Controls.Tests
         [Theory]
         [InlineData(SI_Prefix._, "")]
         [InlineData(SI_Prefix.k, "k")]
+        [InlineData(SI_Prefix.m, "m")] // milli, not mega
         public void SIEnumConverterShowsAndReadsPrefixes(SI_Prefix prefix, string text)
         {
             var converter = new SIEnumConverter();

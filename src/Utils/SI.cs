@@ -6,7 +6,7 @@ namespace Velvivel.Renteria.UI.Controls.Utils
 {
     /// <summary>
     /// Shows and parses the no-prefix member _ as an empty string; other members use their enum
-    /// names. ConvertFrom casts its input to string.
+    /// names, matched by case first. ConvertFrom casts its input to string.
     /// </summary>
     class SIEnumConverter : EnumConverter
     {
@@ -31,6 +31,11 @@ namespace Velvivel.Renteria.UI.Controls.Utils
             if ((string)value == string.Empty)
             {
                 return SI_Prefix._;
+            }
+            else if (Enum.IsDefined(typeof(SI_Prefix), value))
+            {
+                // An exact name first: the base parse ignores case, so "m" could give M.
+                return Enum.Parse(typeof(SI_Prefix), (string)value);
             }
             else
             {
