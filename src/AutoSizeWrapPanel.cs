@@ -14,6 +14,9 @@ namespace Velvivel.Renteria.UI.Controls
     {
         protected override Size MeasureOverride(Size constraint)
         {
+            // An infinite side, as in a ScrollViewer, cannot be split: NaN sizes items to content.
+            double width = Double.IsInfinity(constraint.Width) ? Double.NaN : constraint.Width;
+            double height = Double.IsInfinity(constraint.Height) ? Double.NaN : constraint.Height;
             int rows = 0;
             double oldSurface = 0;
             // Stops at the first count whose layout fits the height. If none fits, rows ends at
@@ -22,7 +25,7 @@ namespace Velvivel.Renteria.UI.Controls
             while (++rows <= Children.Count)
             {
                 ItemHeight = Double.NaN;
-                ItemWidth = constraint.Width / rows;
+                ItemWidth = width / rows;
                 Size size = base.MeasureOverride(constraint);
                 if (size.Height <= constraint.Height)
                 {
@@ -36,7 +39,7 @@ namespace Velvivel.Renteria.UI.Controls
             double newSurface = 0;
             while (++columns <= Children.Count)
             {
-                ItemHeight = constraint.Height / columns;
+                ItemHeight = height / columns;
                 ItemWidth = Double.NaN;
                 if (base.MeasureOverride(constraint).Height <= constraint.Height)
                 {
@@ -50,13 +53,13 @@ namespace Velvivel.Renteria.UI.Controls
             // surfaces are 0.
             if (newSurface >= oldSurface)
             {
-                ItemHeight = constraint.Height / columns;
+                ItemHeight = height / columns;
                 ItemWidth = Double.NaN;
             }
             else
             {
                 ItemHeight = Double.NaN;
-                ItemWidth = constraint.Width / rows;
+                ItemWidth = width / rows;
             }
             // Measures again because the last loop pass left whichever setting it tried last.
             return base.MeasureOverride(constraint);
