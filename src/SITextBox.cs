@@ -331,9 +331,20 @@ namespace Velvivel.Renteria.UI.Controls
 
         protected void OnSignificantDigitsChanged(int newSignificantDigits)
         {
-            double raw;
-            SI.GetSIValue(Value, out raw, Prefix);
-            Text = raw.ToString(string.Format("G{0}", newSignificantDigits));
+            // Guarded so the rounded text does not re-parse into Value and lose its digits.
+            if (Interlocked.Exchange(ref _singleEvent, 1) == 0)
+            {
+                try
+                {
+                    double raw;
+                    SI.GetSIValue(Value, out raw, Prefix);
+                    Text = raw.ToString(string.Format("G{0}", newSignificantDigits));
+                }
+                finally
+                {
+                    _singleEvent = 0;
+                }
+            }
         }
 
         private static object CoerceSignificantDigits(DependencyObject d, object baseValue)
