@@ -59,6 +59,9 @@ namespace Velvivel.Renteria.UI.Controls
                     item.IsSelected = false;
                     // Kept so the panel can shrink this item while the newly selected one grows.
                     PreviousSelectedContainer = item;
+                    // Cleared so that, when nothing is selected next, this item does not keep
+                    // the extra height.
+                    SelectedContainer = null;
                 }
             }
 

@@ -301,7 +301,9 @@ namespace Velvivel.Renteria.UI.Controls
             // so the buttons do not get a MouseLeave event
             if (button.IsMouseOver || ((SolidColorBrush)button.Background).Color == SelectedColor)
             {
-                layer.Add(new ColorButtonAdorner(button, Highlight));
+                // One frame is enough; each call would otherwise add another.
+                if (layer.GetAdorners(button) == null)
+                    layer.Add(new ColorButtonAdorner(button, Highlight));
             }
             else
             {
