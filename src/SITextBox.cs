@@ -49,7 +49,7 @@ namespace Velvivel.Renteria.UI.Controls
         /// </summary>
         public static readonly DependencyProperty PrefixProperty = DependencyProperty.Register(
             "Prefix", typeof(SI_Prefix), typeof(SITextBox),
-            new PropertyMetadata(SI_Prefix.@_, OnPrefixChanged, CoercePrefix)
+            new PropertyMetadata(SI_Prefix._, OnPrefixChanged, CoercePrefix)
         );
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Velvivel.Renteria.UI.Controls
         /// </summary>
         public static readonly DependencyProperty SignificantDigitsProperty = DependencyProperty.Register(
             "SignificantDigits", typeof(int), typeof(SITextBox),
-            new PropertyMetadata(4, OnSignigicantDigitsChanged, CoerceSignificantDigits));
+            new PropertyMetadata(4, OnSignificantDigitsChanged, CoerceSignificantDigits));
 
         /// <summary>
         /// Read-only; set only through UpdateValidPrefixes.
@@ -320,7 +320,7 @@ namespace Velvivel.Renteria.UI.Controls
             }
         }
 
-        private static void OnSignigicantDigitsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnSignificantDigitsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var tb = d as SITextBox;
             if (tb != null)
@@ -360,16 +360,12 @@ namespace Velvivel.Renteria.UI.Controls
             {
                 // Arrow keys step the prefix by powers of 1000 within exponents -24..24;
                 // CoercePrefix then limits the result to [MinPrefix, MaxPrefix].
-                int raw = (short) Prefix;
-                raw = Math.Min(raw + 3, 24);
-                Prefix = (SI_Prefix) raw;
+                Prefix = (SI_Prefix)Math.Min((short)Prefix + 3, SI.MaxPrefix);
                 e.Handled = true;
             }
             else if (e.Key == Key.Down)
             {
-                int raw = (short)Prefix;
-                raw = Math.Max(raw - 3, -24);
-                Prefix = (SI_Prefix) raw;
+                Prefix = (SI_Prefix)Math.Max((short)Prefix - 3, SI.MinPrefix);
                 e.Handled = true;
             }
             else if (e.Key == Key.Return && !AcceptsReturn)
