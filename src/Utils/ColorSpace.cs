@@ -24,13 +24,13 @@ namespace Velvivel.Renteria.UI.Controls.Utils
 
             // Sector of the hue wheel, 0..5. Example: hue 90, saturation 1, value 1 gives sector
             // 1, fraction 0.5 and q 128, so RGB is 128, 255, 0.
-            double H = Math.Floor(hue / 60) % 6;
+            double sector = Math.Floor(hue / 60) % 6;
             double fractionalHue = (hue / 60) - Math.Floor(hue / 60);
             byte p = Convert.ToByte(value * (1 - saturation) * 255);
             byte q = Convert.ToByte(value * (1 - fractionalHue * saturation) * 255);
             byte t = Convert.ToByte(value * (1 - (1 - fractionalHue) * saturation) * 255);
 
-            switch (Convert.ToInt32(H))
+            switch (Convert.ToInt32(sector))
             {
                 case 0: red = valueByte; green = t; blue = p; break;
                 case 1: red = q; green = valueByte; blue = p; break;

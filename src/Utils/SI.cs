@@ -107,7 +107,7 @@ namespace Velvivel.Renteria.UI.Controls.Utils
 
             //calculate the SI power (eg Tera = 12, Giga = 9) of the given value
             //Remember, to alter log you need floor, not truncate,
-            short log = (short)Math.Floor(Math.Log10(Math.Abs(Convert.ToDouble(inVal))));
+            short log = (short)Math.Floor(Math.Log10(Math.Abs(inVal)));
 
             //if it's a decimal, we have an extra unit (0.1 = 100 = m), so fix this...
             if (log < 0) log -= 2;
@@ -118,29 +118,26 @@ namespace Velvivel.Renteria.UI.Controls.Utils
             log /= (short)(3 * power);
             log *= (short)(3 * power);
 
-            //This is our double
-            var number = inVal;
-
             // Within ±24 every multiple of 3 is a defined prefix. Outside that range the value is
             // pinned to y or Y, e.g. 1e30 gives 1e6 Y.
             if (Enum.IsDefined(typeof(SI_Prefix), (short)(log / power)))
             {
-                prefix = (SI_Prefix)(short)(log / power);
-                outVal = number / Math.Pow(10, log);
+                prefix = (SI_Prefix)(log / power);
+                outVal = inVal / Math.Pow(10, log);
             }
             else
             {
                 if (log < MinPrefix)
                 {
-                    prefix = (SI_Prefix)(short)(MinPrefix / power);
-                    outVal = number / Math.Pow(10, MinPrefix);
+                    prefix = (SI_Prefix)(MinPrefix / power);
+                    outVal = inVal / Math.Pow(10, MinPrefix);
                 }
                 else
                 {
                     if (log > MaxPrefix)
                     {
-                        prefix = (SI_Prefix)(short)(MaxPrefix / power);
-                        outVal = number / Math.Pow(10, MaxPrefix);
+                        prefix = (SI_Prefix)(MaxPrefix / power);
+                        outVal = inVal / Math.Pow(10, MaxPrefix);
                     }
                     else
                     {
