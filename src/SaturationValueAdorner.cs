@@ -1,4 +1,3 @@
-using Velvivel.Renteria.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;

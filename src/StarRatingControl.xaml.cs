@@ -58,8 +58,7 @@ namespace Velvivel.Renteria.UI.Controls
         private void Polygon_MouseEnter(object sender, MouseEventArgs e)
         {
             // Hovering over a star previews a rating up to and including that star.
-            var element = starStack.Children.IndexOf(sender as UIElement) + 1;
-            SetStars(element);
+            SetStars(starStack.Children.IndexOf(sender as UIElement) + 1);
         }
 
         [SuppressMessage("ReSharper", "UnusedParameter.Local")]
