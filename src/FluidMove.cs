@@ -56,7 +56,7 @@ namespace Velvivel.Renteria.UI.Controls
             return (IEasingFunction)element.GetValue(EaseYProperty);
         }
 
-        #region ImplicitStyle
+        #region Tracking
 
         readonly Panel _panel;
         readonly Dictionary<UIElement, FluidMoveElement> _dictionary = new Dictionary<UIElement, FluidMoveElement>();

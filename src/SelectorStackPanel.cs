@@ -20,10 +20,10 @@ namespace Velvivel.Renteria.UI.Controls
 
         private static void OnSelectedIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var parent = (SelectorStackPanel) d;
-            if (parent.SelectedIndexChanged != null)
+            var panel = (SelectorStackPanel) d;
+            if (panel.SelectedIndexChanged != null)
             {
-                parent.SelectedIndexChanged(parent, EventArgs.Empty);
+                panel.SelectedIndexChanged(panel, EventArgs.Empty);
             }
         }
 

@@ -24,7 +24,7 @@ namespace Velvivel.Renteria.UI.Controls
         {
             // With the Explicit trigger, bindings on Value are pushed only by the UpdateSource
             // calls after a drag or when the text box loses focus.
-            ValueProperty.OverrideMetadata(typeof(TextBoxSlider), new FrameworkPropertyMetadata { CoerceValueCallback = PurgeValueCoercion, DefaultUpdateSourceTrigger = UpdateSourceTrigger.Explicit });
+            ValueProperty.OverrideMetadata(typeof(TextBoxSlider), new FrameworkPropertyMetadata { CoerceValueCallback = CoerceValueToRange, DefaultUpdateSourceTrigger = UpdateSourceTrigger.Explicit });
             DefaultStyleKeyProperty.OverrideMetadata(typeof(TextBoxSlider), new FrameworkPropertyMetadata(typeof(TextBoxSlider)));
             SnapProperty = DependencyProperty.Register("Snap", typeof(bool), typeof(TextBoxSlider), new FrameworkPropertyMetadata(false));
         }
@@ -145,8 +145,7 @@ namespace Velvivel.Renteria.UI.Controls
 
                     // Rounds to a multiple of SmallChange, e.g. 2.537 with SmallChange 0.1 becomes
                     // 2.5.
-                    double rounded = Math.Round(Value / SmallChange);
-                    Value = rounded * SmallChange;
+                    Value = Math.Round(Value / SmallChange) * SmallChange;
                     // Reset on each move so the next delta covers only the new movement.
                     _mouseDown = e.GetPosition(this);
                 }
@@ -202,7 +201,7 @@ namespace Velvivel.Renteria.UI.Controls
             }
         }
 
-        internal static object PurgeValueCoercion(DependencyObject d, object value)
+        internal static object CoerceValueToRange(DependencyObject d, object value)
         {
             double minimum = (double)d.GetValue(MinimumProperty);
             double maximum = (double)d.GetValue(MaximumProperty);
