@@ -32,8 +32,7 @@ namespace Velvivel.Renteria.UI.Controls
 
             // This panel must be the items panel of an Accordion's ItemsPresenter; the cast fails
             // otherwise.
-            var templateParent = ((ItemsPresenter)TemplatedParent).TemplatedParent;
-            Accordion accordion = templateParent as Accordion;
+            Accordion accordion = ((ItemsPresenter)TemplatedParent).TemplatedParent as Accordion;
 
             double offset = 0;
             foreach (UIElement child in Children)
